@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using System.Runtime.Serialization;
+using Color = System.Windows.Media.Color;
 
 namespace OneTapTimer.Model
 {

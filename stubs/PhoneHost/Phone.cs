@@ -1,0 +1,52 @@
+// Stand-in for the phone that runs the app: it launches OneTapTimer, plays the user's part from the commands on standard input, and prints the screen.
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Expression.Shapes;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using OneTapTimer;
+
+public static class Phone
+{
+	private static App app;
+
+	public static void Main()
+	{
+		Console.WriteLine(Launch());
+	}
+
+	// A new launch: the app is created, told it is launching, and shows its main page.
+	public static string Launch()
+	{
+		app = new App();
+		PhoneApplicationService.Current.OnLaunching();
+		app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+		return Screen();
+	}
+
+	private static string Screen()
+	{
+		return Render(app.RootFrame.Content);
+	}
+
+	// Each element as the XAML binds it: a grid a row a line, a tile in brackets with its colour.
+	private static string Render(UIElement element)
+	{
+		switch (element)
+		{
+			case TextBlock text:
+				return text.Text;
+			case Arc pie:
+				return "◔" + pie.EndAngle + "°";
+			case Grid grid:
+				return string.Join("\n", grid.Children.GroupBy(c => ((FrameworkElement)c).Row).Select(row => string.Join("  ", row.Select(Render))));
+			case Page page:
+				return Render(page.Content);
+			case UserControl tile:
+				return "[" + Render(tile.Content) + " " + (tile.Background as System.Windows.Media.SolidColorBrush)?.Color + "]";
+		}
+		return "";
+	}
+}
