@@ -1,12 +1,15 @@
 // Stand-in for the phone that runs the app: it launches OneTapTimer, plays the user's part from the commands on standard input, and prints the screen.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Microsoft.Expression.Shapes;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using OneTapTimer;
+using OneTapTimer.Views;
 
 public static class Phone
 {
@@ -14,7 +17,11 @@ public static class Phone
 
 	public static void Main()
 	{
-		Console.WriteLine(Launch());
+		Console.WriteLine(Launch() + "\n");
+		for (var line = Console.ReadLine(); line != null; line = Console.ReadLine())
+		{
+			Console.WriteLine(Do(line) + "\n");
+		}
 	}
 
 	// A new launch: the app is created, told it is launching, and shows its main page.
@@ -24,6 +31,30 @@ public static class Phone
 		PhoneApplicationService.Current.OnLaunching();
 		app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
 		return Screen();
+	}
+
+	// One command of the user's, then the screen.
+	public static string Do(string command)
+	{
+		var words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		var number = words.Length > 1 ? int.Parse(words[1]) : 0;
+		switch (words.FirstOrDefault())
+		{
+			case "tap":
+				Walk(app.RootFrame.Content).OfType<TimerButton>().ElementAt(number - 1).OnTap();
+				break;
+			case "wait":
+				DispatcherTimer.Run(TimeSpan.FromSeconds(number));
+				break;
+			default:
+				return "命令: tap N, wait S";
+		}
+		return Screen();
+	}
+
+	private static IEnumerable<UIElement> Walk(UIElement element)
+	{
+		return new[] { element }.Concat(((FrameworkElement)element).LogicalChildren.SelectMany(Walk));
 	}
 
 	private static string Screen()

@@ -75,6 +75,13 @@ namespace System.Windows
 	public class UIElement
 	{
 		public double Opacity { get; set; } = 1;
+
+		public event EventHandler<GestureEventArgs> Tap;
+
+		internal void OnTap()
+		{
+			this.Tap?.Invoke(this, new GestureEventArgs());
+		}
 	}
 
 	public class FrameworkElement : UIElement
@@ -255,6 +262,13 @@ namespace System.Windows
 		Center,
 		Bottom,
 		Stretch
+	}
+}
+
+namespace System.Windows.Input
+{
+	public class GestureEventArgs : RoutedEventArgs
+	{
 	}
 }
 

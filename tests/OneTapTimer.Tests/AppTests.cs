@@ -1,4 +1,6 @@
 using System.IO.IsolatedStorage;
+using System.Windows;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +16,11 @@ namespace OneTapTimer.Tests
 			return Phone.Launch();
 		}
 
+		private static Model.Timer Timer(int index)
+		{
+			return ((App)Application.Current).ViewModel.Timers[index];
+		}
+
 		[Fact]
 		public void LaunchShowsTheTenDefaultTilesInTwoColumns()
 		{
@@ -24,6 +31,29 @@ namespace OneTapTimer.Tests
 				"[1小时倒计时  01:00:00  ◔0° #FF339933]  [1.5小时倒计时  01:30:00  ◔0° #FF339933]\n" +
 				"[4小时倒计时  04:00:00  ◔0° #FFA200FF]  [8小时倒计时  08:00:00  ◔0° #FFA200FF]",
 				LaunchWithoutSavedState());
+		}
+
+		[Fact]
+		public void TappedTileCountsDownToDoneAndBeepsThenATapResetsIt()
+		{
+			LaunchWithoutSavedState();
+			Phone.Do("tap 1");
+			Assert.StartsWith("[15秒倒计时  00:12  ◔72° ", Phone.Do("wait 3"));
+			Assert.StartsWith("[15秒倒计时  完成  ◔360° ", Phone.Do("wait 13"));
+			Assert.Equal(SoundState.Playing, Timer(0).BeepSound.State);
+
+			Assert.StartsWith("[15秒倒计时  00:15  ◔0° ", Phone.Do("tap 1"));
+			Assert.Equal(SoundState.Stopped, Timer(0).BeepSound.State);
+		}
+
+		[Fact]
+		public void TappingARunningTileResetsIt()
+		{
+			LaunchWithoutSavedState();
+			Phone.Do("tap 2");
+			Assert.Contains("[30秒倒计时  00:29  ◔12° ", Phone.Do("wait 1"));
+			Phone.Do("tap 2");
+			Assert.Contains("[30秒倒计时  00:30  ◔0° ", Phone.Do("wait 1"));
 		}
 	}
 }
