@@ -64,6 +64,7 @@ namespace OneTapTimer
 		{
 			System.Console.WriteLine("Application Deactivated");
 
+			PhoneApplicationService.Current.State["ViewModel"] = this.ViewModel;
 			SaveState();
 		}
 

@@ -2,11 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Expression.Shapes;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using OneTapTimer;
 using OneTapTimer.Views;
@@ -14,19 +16,26 @@ using OneTapTimer.Views;
 public static class Phone
 {
 	private static App app;
+	private static bool away, closed;
+	private static readonly HashSet<ScheduledAction> rung = new HashSet<ScheduledAction>();
 
 	public static void Main()
 	{
 		Console.WriteLine(Launch() + "\n");
-		for (var line = Console.ReadLine(); line != null; line = Console.ReadLine())
+		for (string line; !closed && (line = Console.ReadLine()) != null; )
 		{
 			Console.WriteLine(Do(line) + "\n");
+		}
+		if (!closed)
+		{
+			Close();
 		}
 	}
 
 	// A new launch: the app is created, told it is launching, and shows its main page.
 	public static string Launch()
 	{
+		away = closed = false;
 		app = new App();
 		PhoneApplicationService.Current.OnLaunching();
 		app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
@@ -43,11 +52,27 @@ public static class Phone
 			case "tap":
 				Walk(app.RootFrame.Content).OfType<TimerButton>().ElementAt(number - 1).OnTap();
 				break;
+			case "wait" when away:
+				Thread.Sleep(TimeSpan.FromSeconds(number));
+				break;
 			case "wait":
 				DispatcherTimer.Run(TimeSpan.FromSeconds(number));
 				break;
+			case "leave" when !away:
+				away = true;
+				PhoneApplicationService.Current.OnDeactivated();
+				break;
+			case "return" when away:
+				away = false;
+				PhoneApplicationService.Current.OnActivated();
+				break;
+			case "back" when app.RootFrame.BackStack.Count == 0:
+				return Close();
+			case "leave":
+			case "return":
+				break;
 			default:
-				return "命令: tap N, wait S";
+				return "命令: tap N, wait S, leave, return, back";
 		}
 		return Screen();
 	}
@@ -57,9 +82,18 @@ public static class Phone
 		return new[] { element }.Concat(((FrameworkElement)element).LogicalChildren.SelectMany(Walk));
 	}
 
+	private static string Close()
+	{
+		closed = true;
+		PhoneApplicationService.Current.OnClosing();
+		return "(程序已关闭)";
+	}
+
+	// Away from the app, the phone shows the alarms that come due.
 	private static string Screen()
 	{
-		return Render(app.RootFrame.Content);
+		var alarms = ScheduledActionService.Actions.Values.OfType<Alarm>().Where(a => a.BeginTime <= DateTime.Now && rung.Add(a));
+		return away ? string.Join("\n", alarms.Select(a => "闹钟: " + a.Content).Prepend("(程序在后台)")) : Render(app.RootFrame.Content);
 	}
 
 	// Each element as the XAML binds it: a grid a row a line, a tile in brackets with its colour.

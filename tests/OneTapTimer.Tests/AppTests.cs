@@ -1,5 +1,7 @@
+using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows;
+using Microsoft.Phone.Scheduler;
 using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
@@ -54,6 +56,44 @@ namespace OneTapTimer.Tests
 			Assert.Contains("[30秒倒计时  00:29  ◔12° ", Phone.Do("wait 1"));
 			Phone.Do("tap 2");
 			Assert.Contains("[30秒倒计时  00:30  ◔0° ", Phone.Do("wait 1"));
+		}
+	
+		[Fact]
+		public void LeavingSavesRunningTileWithAnAlarmAndReturnGoesOnWithTheTimeAwayCounted()
+		{
+			LaunchWithoutSavedState();
+			Phone.Do("tap 1");
+			Phone.Do("wait 2");
+			Phone.Do("leave");
+
+			var timer = Timer(0);
+			var alarm = (Alarm)ScheduledActionService.Find(timer.TimerKey);
+			Assert.Equal("\"15秒倒计时\" 计时已完成。", alarm.Content);
+			Assert.Equal(timer.EndTime, alarm.BeginTime);
+			Assert.False(timer.IsRunning);
+			using (var saved = new StreamReader(IsolatedStorageFile.GetUserStoreForApplication().OpenFile("ViewModelData.xml", FileMode.Open)))
+			{
+				Assert.Contains("<TimerKey>" + timer.TimerKey + "</TimerKey>", saved.ReadToEnd());
+			}
+
+			Phone.Do("wait 3");
+			Assert.StartsWith("[15秒倒计时  00:09 ", Phone.Do("return"));
+			Assert.Null(ScheduledActionService.Find(timer.TimerKey));
+			Assert.StartsWith("[15秒倒计时  00:08 ", Phone.Do("wait 1"));
+			Phone.Do("back");
+		}
+
+		[Fact]
+		public void NewLaunchAfterClosingRestoresTheSavedTilesGoingOn()
+		{
+			LaunchWithoutSavedState();
+			Phone.Do("tap 2");
+			Phone.Do("wait 1");
+			Assert.Equal("(程序已关闭)", Phone.Do("back"));
+
+			Assert.Contains("[30秒倒计时  00:28 ", Phone.Launch());
+			Assert.Contains("[30秒倒计时  00:27 ", Phone.Do("wait 1"));
+			Phone.Do("back");
 		}
 	}
 }
