@@ -68,11 +68,19 @@ public static class Phone
 				break;
 			case "back" when app.RootFrame.BackStack.Count == 0:
 				return Close();
+			case "back":
+				app.RootFrame.GoBack();
+				break;
+			case "button":
+			case "menu":
+				var bar = ((PhoneApplicationPage)app.RootFrame.Content).ApplicationBar;
+				((ApplicationBarMenuItem)(words[0] == "menu" ? bar.MenuItems : bar.Buttons)[number - 1]).OnClick();
+				break;
 			case "leave":
 			case "return":
 				break;
 			default:
-				return "命令: tap N, wait S, leave, return, back";
+				return "命令: tap N, wait S, leave, return, back, button N, menu N";
 		}
 		return Screen();
 	}
@@ -93,7 +101,13 @@ public static class Phone
 	private static string Screen()
 	{
 		var alarms = ScheduledActionService.Actions.Values.OfType<Alarm>().Where(a => a.BeginTime <= DateTime.Now && rung.Add(a));
-		return away ? string.Join("\n", alarms.Select(a => "闹钟: " + a.Content).Prepend("(程序在后台)")) : Render(app.RootFrame.Content);
+		if (away)
+		{
+			return string.Join("\n", alarms.Select(a => "闹钟: " + a.Content).Prepend("(程序在后台)"));
+		}
+		var bar = ((PhoneApplicationPage)app.RootFrame.Content).ApplicationBar;
+		var items = bar == null ? "" : "\n应用栏: " + string.Join(" ", bar.Buttons.Cast<ApplicationBarMenuItem>().Select(b => "(" + b.Text + ")").Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>().Select(m => m.Text)));
+		return Render(app.RootFrame.Content) + items;
 	}
 
 	// Each element as the XAML binds it: a grid a row a line, a tile in brackets with its colour.

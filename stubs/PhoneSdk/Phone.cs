@@ -1,10 +1,12 @@
 // Stand-in for the phone's own SDK (Microsoft.Phone and the page navigation it drives) and for the Arc of Microsoft.Expression.Drawing. Nothing is drawn.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
@@ -81,6 +83,8 @@ namespace Microsoft.Phone.Controls
 	public class PhoneApplicationPage : Page
 	{
 		public NavigationService NavigationService { get; internal set; }
+
+		public ApplicationBar ApplicationBar { get; set; }
 	}
 }
 
@@ -114,6 +118,30 @@ namespace Microsoft.Phone.Shell
 		internal void OnDeactivated() => this.Deactivated?.Invoke(this, new DeactivatedEventArgs());
 
 		internal void OnClosing() => this.Closing?.Invoke(this, new ClosingEventArgs());
+	}
+
+	public class ApplicationBar
+	{
+		public IList Buttons { get; } = new List<object>();
+
+		public IList MenuItems { get; } = new List<object>();
+	}
+
+	public class ApplicationBarMenuItem
+	{
+		public string Text { get; set; }
+
+		public event EventHandler Click;
+
+		internal void OnClick()
+		{
+			this.Click?.Invoke(this, EventArgs.Empty);
+		}
+	}
+
+	public class ApplicationBarIconButton : ApplicationBarMenuItem
+	{
+		public Uri IconUri { get; set; }
 	}
 
 	public enum IdleDetectionMode

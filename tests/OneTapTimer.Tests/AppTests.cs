@@ -31,7 +31,8 @@ namespace OneTapTimer.Tests
 				"[1分钟倒计时  01:00  ◔0° #FFE51400]  [5分钟倒计时  05:00  ◔0° #FFE51400]\n" +
 				"[一刻钟倒计时  15:00  ◔0° #FFF09609]  [半小时倒计时  30:00  ◔0° #FFF09609]\n" +
 				"[1小时倒计时  01:00:00  ◔0° #FF339933]  [1.5小时倒计时  01:30:00  ◔0° #FF339933]\n" +
-				"[4小时倒计时  04:00:00  ◔0° #FFA200FF]  [8小时倒计时  08:00:00  ◔0° #FFA200FF]",
+				"[4小时倒计时  04:00:00  ◔0° #FFA200FF]  [8小时倒计时  08:00:00  ◔0° #FFA200FF]\n" +
+				"应用栏: (刷新) (恢复) 说明 关于",
 				LaunchWithoutSavedState());
 		}
 
@@ -94,6 +95,39 @@ namespace OneTapTimer.Tests
 			Assert.Contains("[30秒倒计时  00:28 ", Phone.Launch());
 			Assert.Contains("[30秒倒计时  00:27 ", Phone.Do("wait 1"));
 			Phone.Do("back");
+		}
+	
+		[Fact]
+		public void RefreshRebuildsTheTilesFromTheViewModel()
+		{
+			LaunchWithoutSavedState();
+			((App)Application.Current).ViewModel.Timers.RemoveAt(0);
+			Assert.StartsWith("[30秒倒计时  00:30 ", Phone.Do("button 1"));
+		}
+
+		[Fact]
+		public void RestoreShowsTheViewModelKeptWhenTheAppWasLeftAndNothingWithoutOne()
+		{
+			LaunchWithoutSavedState();
+			Assert.Equal(Phone.Do("tap 1"), Phone.Do("button 2"));
+
+			Phone.Do("wait 1");
+			Phone.Do("leave");
+			Phone.Do("wait 2");
+			Assert.StartsWith("[15秒倒计时  00:11 ", Phone.Do("return"));
+			Assert.StartsWith("[15秒倒计时  00:14 ", Phone.Do("button 2"));
+			Assert.StartsWith("[15秒倒计时  00:13 ", Phone.Do("wait 1"));
+			Phone.Do("back");
+		}
+
+		[Fact]
+		public void MenuItemsOpenTheirPagesAndBackReturnsToTheTiles()
+		{
+			var tiles = LaunchWithoutSavedState();
+			Assert.StartsWith("使用说明\n", Phone.Do("menu 1"));
+			Assert.Equal(tiles, Phone.Do("back"));
+			Assert.StartsWith("关于一键计时器\n", Phone.Do("menu 2"));
+			Assert.Equal(tiles, Phone.Do("back"));
 		}
 	}
 }

@@ -1,0 +1,12 @@
+using Microsoft.Phone.Controls;
+
+namespace OneTapTimer.Views
+{
+	public partial class About : PhoneApplicationPage
+	{
+		public About()
+		{
+			InitializeComponent();
+		}
+	}
+}
