@@ -36,9 +36,12 @@ public static class Phone
 	public static string Launch()
 	{
 		away = closed = false;
-		app = new App();
-		PhoneApplicationService.Current.OnLaunching();
-		app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+		Application.Guard(() =>
+		{
+			app = new App();
+			PhoneApplicationService.Current.OnLaunching();
+			app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+		});
 		return Screen();
 	}
 
@@ -50,7 +53,7 @@ public static class Phone
 		switch (words.FirstOrDefault())
 		{
 			case "tap":
-				Walk(app.RootFrame.Content).OfType<TimerButton>().ElementAt(number - 1).OnTap();
+				Application.Guard(Walk(app.RootFrame.Content).OfType<TimerButton>().ElementAt(number - 1).OnTap);
 				break;
 			case "wait" when away:
 				Thread.Sleep(TimeSpan.FromSeconds(number));
@@ -60,21 +63,21 @@ public static class Phone
 				break;
 			case "leave" when !away:
 				away = true;
-				PhoneApplicationService.Current.OnDeactivated();
+				Application.Guard(PhoneApplicationService.Current.OnDeactivated);
 				break;
 			case "return" when away:
 				away = false;
-				PhoneApplicationService.Current.OnActivated();
+				Application.Guard(PhoneApplicationService.Current.OnActivated);
 				break;
 			case "back" when app.RootFrame.BackStack.Count == 0:
 				return Close();
 			case "back":
-				app.RootFrame.GoBack();
+				Application.Guard(app.RootFrame.GoBack);
 				break;
 			case "button":
 			case "menu":
 				var bar = ((PhoneApplicationPage)app.RootFrame.Content).ApplicationBar;
-				((ApplicationBarMenuItem)(words[0] == "menu" ? bar.MenuItems : bar.Buttons)[number - 1]).OnClick();
+				Application.Guard(((ApplicationBarMenuItem)(words[0] == "menu" ? bar.MenuItems : bar.Buttons)[number - 1]).OnClick);
 				break;
 			case "leave":
 			case "return":
@@ -93,21 +96,23 @@ public static class Phone
 	private static string Close()
 	{
 		closed = true;
-		PhoneApplicationService.Current.OnClosing();
+		Application.Guard(PhoneApplicationService.Current.OnClosing);
 		return "(程序已关闭)";
 	}
 
-	// Away from the app, the phone shows the alarms that come due.
+	// Away from the app, the phone shows the alarms that come due; in it, the message box above the page.
 	private static string Screen()
 	{
+		var message = MessageBox.Text == null ? "" : "消息: " + MessageBox.Text + "\n";
+		MessageBox.Text = null;
 		var alarms = ScheduledActionService.Actions.Values.OfType<Alarm>().Where(a => a.BeginTime <= DateTime.Now && rung.Add(a));
 		if (away)
 		{
-			return string.Join("\n", alarms.Select(a => "闹钟: " + a.Content).Prepend("(程序在后台)"));
+			return message + string.Join("\n", alarms.Select(a => "闹钟: " + a.Content).Prepend("(程序在后台)"));
 		}
 		var bar = ((PhoneApplicationPage)app.RootFrame.Content).ApplicationBar;
 		var items = bar == null ? "" : "\n应用栏: " + string.Join(" ", bar.Buttons.Cast<ApplicationBarMenuItem>().Select(b => "(" + b.Text + ")").Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>().Select(m => m.Text)));
-		return Render(app.RootFrame.Content) + items;
+		return message + Render(app.RootFrame.Content) + items;
 	}
 
 	// Each element as the XAML binds it: a grid a row a line, a tile in brackets with its colour.

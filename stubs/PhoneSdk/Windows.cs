@@ -33,6 +33,25 @@ namespace System.Windows
 		{
 			Xaml.Load(component, resourceLocator);
 		}
+
+		// What the app's code throws in anything the phone runs for it goes to UnhandledException; left unhandled, it ends the app.
+		internal static void Guard(Action action)
+		{
+			try
+			{
+				action();
+			}
+			catch (Exception exception)
+			{
+				Console.Error.WriteLine(exception);
+				var e = new ApplicationUnhandledExceptionEventArgs(exception);
+				Current.UnhandledException?.Invoke(Current, e);
+				if (!e.Handled)
+				{
+					throw;
+				}
+			}
+		}
 	}
 
 	public class SilverlightHost
@@ -358,7 +377,7 @@ namespace System.Windows.Threading
 					return;
 				}
 				timer.due += timer.Interval;
-				timer.Tick?.Invoke(timer, EventArgs.Empty);
+				Application.Guard(() => timer.Tick?.Invoke(timer, EventArgs.Empty));
 			}
 		}
 	}

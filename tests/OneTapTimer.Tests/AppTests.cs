@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows;
@@ -128,6 +129,27 @@ namespace OneTapTimer.Tests
 			Assert.Equal(tiles, Phone.Do("back"));
 			Assert.StartsWith("关于一键计时器\n", Phone.Do("menu 2"));
 			Assert.Equal(tiles, Phone.Do("back"));
+		}
+	
+		[Fact]
+		public void ErrorShowsTheAppsMessageAndTheOtherTilesGoOn()
+		{
+			var sound = Path.Combine(AppContext.BaseDirectory, "Sounds", "alarm-beep-1.wav");
+			File.Move(sound, sound + ".gone");
+			try
+			{
+				LaunchWithoutSavedState();
+				Phone.Do("tap 1");
+				Phone.Do("tap 2");
+				var screen = Phone.Do("wait 16");
+				Assert.StartsWith("消息: 哎呀! 出错了. 请重新启动程序吧。\n[15秒倒计时  完成 ", screen);
+				Assert.Contains("[30秒倒计时  00:14 ", screen);
+				Phone.Do("back");
+			}
+			finally
+			{
+				File.Move(sound + ".gone", sound);
+			}
 		}
 	}
 }
