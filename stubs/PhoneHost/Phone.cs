@@ -53,7 +53,7 @@ public static class Phone
 		switch (words.FirstOrDefault())
 		{
 			case "tap":
-				Application.Guard(Walk(app.RootFrame.Content).OfType<TimerButton>().ElementAt(number - 1).OnTap);
+				Application.Guard(Walk(CurrentPage).OfType<TimerButton>().ElementAt(number - 1).OnTap);
 				break;
 			case "wait" when away:
 				Thread.Sleep(TimeSpan.FromSeconds(number));
@@ -76,7 +76,7 @@ public static class Phone
 				break;
 			case "button":
 			case "menu":
-				var bar = ((PhoneApplicationPage)app.RootFrame.Content).ApplicationBar;
+				var bar = CurrentPage.ApplicationBar;
 				Application.Guard(((ApplicationBarMenuItem)(words[0] == "menu" ? bar.MenuItems : bar.Buttons)[number - 1]).OnClick);
 				break;
 			case "leave":
@@ -87,6 +87,8 @@ public static class Phone
 		}
 		return Screen();
 	}
+
+	private static PhoneApplicationPage CurrentPage => (PhoneApplicationPage)app.RootFrame.Content;
 
 	private static IEnumerable<UIElement> Walk(UIElement element)
 	{
@@ -105,14 +107,14 @@ public static class Phone
 	{
 		var message = MessageBox.Text == null ? "" : "消息: " + MessageBox.Text + "\n";
 		MessageBox.Text = null;
-		var alarms = ScheduledActionService.Actions.Values.OfType<Alarm>().Where(a => a.BeginTime <= DateTime.Now && rung.Add(a));
 		if (away)
 		{
+			var alarms = ScheduledActionService.Actions.Values.OfType<Alarm>().Where(a => a.BeginTime <= DateTime.Now && rung.Add(a));
 			return message + string.Join("\n", alarms.Select(a => "闹钟: " + a.Content).Prepend("(程序在后台)"));
 		}
-		var bar = ((PhoneApplicationPage)app.RootFrame.Content).ApplicationBar;
+		var bar = CurrentPage.ApplicationBar;
 		var items = bar == null ? "" : "\n应用栏: " + string.Join(" ", bar.Buttons.Cast<ApplicationBarMenuItem>().Select(b => "(" + b.Text + ")").Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>().Select(m => m.Text)));
-		return message + Render(app.RootFrame.Content) + items;
+		return message + Render(CurrentPage) + items;
 	}
 
 	// Each element as the XAML binds it: a grid a row a line, a tile in brackets with its colour.

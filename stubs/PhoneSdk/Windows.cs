@@ -91,6 +91,28 @@ namespace System.Windows
 		}
 	}
 
+	public enum TextWrapping
+	{
+		NoWrap,
+		Wrap
+	}
+
+	public enum HorizontalAlignment
+	{
+		Left,
+		Center,
+		Right,
+		Stretch
+	}
+
+	public enum VerticalAlignment
+	{
+		Top,
+		Center,
+		Bottom,
+		Stretch
+	}
+
 	public class UIElement
 	{
 		public double Opacity { get; set; } = 1;
@@ -256,31 +278,6 @@ namespace System.Windows.Controls
 
 	public class Page : UserControl
 	{
-	}
-}
-
-namespace System.Windows
-{
-	public enum TextWrapping
-	{
-		NoWrap,
-		Wrap
-	}
-
-	public enum HorizontalAlignment
-	{
-		Left,
-		Center,
-		Right,
-		Stretch
-	}
-
-	public enum VerticalAlignment
-	{
-		Top,
-		Center,
-		Bottom,
-		Stretch
 	}
 }
 
