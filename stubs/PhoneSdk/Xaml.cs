@@ -85,13 +85,15 @@ namespace System.Windows
 				}
 				else
 				{
-					Property(target, name).SetValue(target, To(value, Property(target, name).PropertyType));
+					var property = Property(target, name);
+					property.SetValue(target, To(value, property.PropertyType));
 				}
 			}
 			foreach (var child in element.Elements())
 			{
 				var dot = child.Name.LocalName.IndexOf('.');
-				if (dot < 0)
+				var property = dot < 0 ? null : Property(target, child.Name.LocalName.Substring(dot + 1));
+				if (property == null)
 				{
 					// The content: a panel's children, or else the Content.
 					if (target is Grid grid)
@@ -103,7 +105,7 @@ namespace System.Windows
 						Property(target, "Content").SetValue(target, Create(child, component));
 					}
 				}
-				else if (Property(target, child.Name.LocalName.Substring(dot + 1)).GetValue(target) is IList list)
+				else if (property.GetValue(target) is IList list)
 				{
 					foreach (var item in child.Elements())
 					{
@@ -112,7 +114,7 @@ namespace System.Windows
 				}
 				else
 				{
-					Property(target, child.Name.LocalName.Substring(dot + 1)).SetValue(target, Create(child.Elements().Single(), component));
+					property.SetValue(target, Create(child.Elements().Single(), component));
 				}
 			}
 		}
