@@ -54,8 +54,12 @@ namespace OneTapTimer
 			{
 				var viewModel = RestoreState();
 			    this.ViewModel = viewModel;
-				this.MainPage.ViewModel = viewModel;
-			    this.MainPage.ActivateViewModel();
+				// Tombstoned, the app is new: its main page comes later and takes the view model itself.
+				if (this.MainPage != null)
+				{
+					this.MainPage.ViewModel = viewModel;
+					this.MainPage.ActivateViewModel();
+				}
 				viewModel.ResumeTimers();
 			}
 		}

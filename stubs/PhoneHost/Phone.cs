@@ -16,7 +16,7 @@ using OneTapTimer.Views;
 public static class Phone
 {
 	private static App app;
-	private static bool away, closed;
+	private static bool away, closed, tombstoned;
 	private static readonly HashSet<ScheduledAction> rung = new HashSet<ScheduledAction>();
 
 	public static void Main()
@@ -35,13 +35,20 @@ public static class Phone
 	// A new launch: the app is created, told it is launching, and shows its main page.
 	public static string Launch()
 	{
-		away = closed = false;
-		Application.Guard(() =>
+		return Start(new Dictionary<string, object>(), service => service.OnLaunching());
+	}
+
+	// A new instance of the app, given the State kept for it, told how it starts, and shown its main page.
+	private static string Start(IDictionary<string, object> state, Action<PhoneApplicationService> starting)
+	{
+		away = closed = tombstoned = false;
+		Application.Guard(() => app = new App());
+		foreach (var pair in state)
 		{
-			app = new App();
-			PhoneApplicationService.Current.OnLaunching();
-			app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
-		});
+			PhoneApplicationService.Current.State.Add(pair);
+		}
+		Application.Guard(() => starting(PhoneApplicationService.Current));
+		Application.Guard(() => app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative)));
 		return Screen();
 	}
 
@@ -65,6 +72,11 @@ public static class Phone
 				away = true;
 				Application.Guard(PhoneApplicationService.Current.OnDeactivated);
 				break;
+			case "tombstone" when away:
+				tombstoned = true;
+				break;
+			case "return" when tombstoned:
+				return Start(PhoneApplicationService.Current.State, service => service.OnActivated());
 			case "return" when away:
 				away = false;
 				Application.Guard(PhoneApplicationService.Current.OnActivated);
@@ -80,10 +92,11 @@ public static class Phone
 				Application.Guard(((ApplicationBarMenuItem)(words[0] == "menu" ? bar.MenuItems : bar.Buttons)[number - 1]).OnClick);
 				break;
 			case "leave":
+			case "tombstone":
 			case "return":
 				break;
 			default:
-				return "命令: tap N, wait S, leave, return, back, button N, menu N";
+				return "命令: tap N, wait S, leave, tombstone, return, back, button N, menu N";
 		}
 		return Screen();
 	}

@@ -82,6 +82,11 @@ namespace OneTapTimer.Tests
 			Assert.StartsWith("[15秒倒计时  00:09 ", Phone.Do("return"));
 			Assert.Null(ScheduledActionService.Find(timer.TimerKey));
 			Assert.StartsWith("[15秒倒计时  00:08 ", Phone.Do("wait 1"));
+
+			Phone.Do("leave");
+			Phone.Do("tombstone");
+			Assert.StartsWith("[15秒倒计时  00:08 ", Phone.Do("return"));
+			Assert.StartsWith("[15秒倒计时  00:07 ", Phone.Do("wait 1"));
 			Phone.Do("back");
 		}
 
