@@ -42,14 +42,12 @@ namespace OneTapTimer
 			var col = 0;
 			var row = 0;
 
-			var timers = ViewModel.Timers; ;
-
 			foreach (var child in grid1.Children.ToArray())
 			{
 				grid1.Children.Remove(child);
 			}
 			
-			foreach (var t in timers)
+			foreach (var t in ViewModel.Timers)
 			{
 				var timerButton = new TimerButton(this);
 				timerButton.DataContext = t;
