@@ -85,7 +85,7 @@ namespace OneTapTimer.ViewModel
 
         private void DisableAlarm(Timer timer)
         {
-            var alarm = ScheduledActionService.Find(timer.TimerKey) as ScheduledAction;
+            var alarm = ScheduledActionService.Find(timer.TimerKey);
             if (alarm != null)
             {
                 ScheduledActionService.Remove(alarm.Name);
